@@ -1,0 +1,16 @@
+using System;
+using System.Windows;
+using Launcher.Src.Views.Themes.UNO_SKIN;
+
+namespace Launcher
+{
+    public partial class App
+    {
+        [STAThread]
+        void App_Startup(object sender, StartupEventArgs e)
+        {
+            UNO_Skin uNO_Skin = new UNO_Skin();
+            uNO_Skin.Show();
+        }
+    }
+}

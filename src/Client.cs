@@ -91,7 +91,7 @@ namespace Launcher.Src
             if(TimeConverter.UnixTimeToDateTime(Int64.Parse(rFileData["TimeStamp"])) > FileManager.getTimeStamp(lFileData["FilePath"]))
             {
                 FilesToUpdate.Add(rFileData["Folder"] + rFileData["FileName"]);
-                Logger.Append("Difference found "+lFileData["FilePath"]+" Local: "+lFileData["Checksum"]+" Remote: "+rFileData["Checksum"]);
+                Logger.Append("Difference found "+lFileData["FilePath"]+" Local: "+FileManager.getTimeStamp(lFileData["FilePath"])+" Remote: "+TimeConverter.UnixTimeToDateTime(Int64.Parse(rFileData["TimeStamp"])));
             }
         }
 
@@ -110,7 +110,7 @@ namespace Launcher.Src
             if (rFileData["Size"] != new FileInfo(lFileData["FilePath"]).Length.ToString())
             {
                 FilesToUpdate.Add(rFileData["Folder"] + rFileData["FileName"]);
-                Logger.Append("Difference found "+lFileData["FilePath"]+"Local: "+lFileData["Checksum"]+" Remote: "+rFileData["Checksum"]);
+                Logger.Append("Difference found "+lFileData["FilePath"]+"Local: "+new FileInfo(lFileData["FilePath"]).Length+" Remote: "+rFileData["Size"]);
             }
         }
 

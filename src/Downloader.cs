@@ -138,6 +138,7 @@ namespace Launcher.Src
                 else
                 {
                     ((UNO_Skin)Application.Current.MainWindow).progressTotal.Value += 1;
+                    fixTimeStamp();
                     FilesToDownloadOffset++;
                 }
 

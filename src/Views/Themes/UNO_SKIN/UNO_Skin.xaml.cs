@@ -234,6 +234,7 @@ namespace Launcher.Src.Views.Themes.UNO_SKIN
             plugin.Start();
 
             this.MouseLeftButtonDown += delegate { DragMove(); };
+            Utils.Redistributable.CheckAndInstall.CheckAndInstallAllRedistributablePackages();
             // Checks run only when Config.setupKey returns true.
             if (Config.setupKey())
             {

@@ -177,9 +177,10 @@ namespace Launcher.Src
                     }
                 }
 
+                string fileName = rFileData["FileName"];
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        ((UNO_Skin)Application.Current.MainWindow).label1.Content = Language.GetString("CheckingFile") + rFileData["FileName"];
+                        ((UNO_Skin)Application.Current.MainWindow).label1.Content = Language.GetString("CheckingFile") + fileName;
                     }));
 
                 // Launcher will always overwrite launcher.exe and remvoe updater.exe, so never need to check this files.

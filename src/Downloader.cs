@@ -51,7 +51,7 @@ namespace Launcher.Src
         public static int DownloadFileNoCache(string remoteFilename, string localFilename)
         {
             // Function will return the number of bytes processed
-            // to the caller. Initialize to 0 here.
+            // to the caller, or 0 when it fails. Initialize to 0 here.
             int bytesProcessed = 0;
 
             // Assign values to these objects here so that they can
@@ -111,6 +111,7 @@ namespace Launcher.Src
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                bytesProcessed = 0;
             }
             finally
             {

@@ -59,7 +59,7 @@ namespace Launcher.Src
             {
                 if(!isDllRegistered(dllFile))
                 {
-                    return;
+                    continue;
                 }
 
                 AssemblyName an = AssemblyName.GetAssemblyName(dllFile);

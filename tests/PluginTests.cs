@@ -30,9 +30,9 @@ namespace Launcher.Tests
             Plugins.Install();
             Assert.Equal(0, Plugin.Main.Loads);
 
-            File.Delete("Plugins/Unlisted" + suffix);
             File.Copy(self, "Plugins/Sample" + suffix);
-            Config.Setup();
+            // The unregistered one first, so that it doesn't stop the registered one.
+            Plugins.dllFileNames = new[] { "Plugins/Unlisted" + suffix, "Plugins/Sample" + suffix };
             Plugins.Install();
             Assert.Equal(1, Plugin.Main.Loads);
         }

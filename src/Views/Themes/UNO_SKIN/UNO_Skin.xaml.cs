@@ -109,8 +109,8 @@ namespace Launcher.Src.Views.Themes.UNO_SKIN
             }
             catch (Exception Ex)
             {
-                // After an exception PatchListExist stays true, so the checks below still run even
-                // though the window was closed.
+                // The window closes and the checks below don't run.
+                PatchListExist = false;
                 System.Windows.MessageBox.Show(Ex.Message); this.Close();
             }
 
@@ -121,12 +121,11 @@ namespace Launcher.Src.Views.Themes.UNO_SKIN
                 Thread ThreadCheck = new Thread(client.CheckClientIntegrity);
 
                 Launcher.Src.Network.StatusChecker StatusCheck = new Launcher.Src.Network.StatusChecker();
-                // Both conditions can hold together, which then runs the version check twice.
                 if (Config.ForceLauncherUpdate == 1 && !Config.GMLauncher)
                 {
                     client.CheckLauncherVersion();
                 }
-                if (!Config.GMLauncher && !Config.ExclusiveBuild)
+                else if (!Config.GMLauncher && !Config.ExclusiveBuild)
                 {
                     client.CheckLauncherVersion();
                 }

@@ -14,20 +14,20 @@ namespace Launcher.Src.Utils.Redistributable
         /// </summary>
         public static bool CheckRedistInstalled(string strVersion)
         {
-            bool _out = false;
+            bool installed = false;
 
-            IEnumerable<VcRuntime.VcRuntimeVersion> availabVersion =
+            IEnumerable<VcRuntime.VcRuntimeVersion> availableVersions =
             VcRuntime.KnownRuntimeVersions.Where(n => (n.MscVer >= VcRuntime.MscVerRange.Min) &&
                                                                         n.Architecture == VcRuntime.ArchitectureType.x86);
-            foreach (VcRuntime.VcRuntimeVersion instVersion in VcRuntime.GetInstalledRuntimeVersions(availabVersion))
+            foreach (VcRuntime.VcRuntimeVersion instVersion in VcRuntime.GetInstalledRuntimeVersions(availableVersions))
             {
                 if (instVersion.MscVer.ToString() == strVersion)
                 {
-                    _out = true;
+                    installed = true;
                 }
             }
 
-            return _out;
+            return installed;
         }
 
         public static void CheckAndInstallAllRedistributablePackages()

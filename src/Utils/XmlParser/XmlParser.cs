@@ -23,12 +23,12 @@ namespace Launcher.Src.Utils.XmlParser
             get;
             set;
         }
-        public XmlParser(String FilePatch)
+        public XmlParser(String FilePath)
         {
             // The same file is loaded twice into separate documents; only XmlDoc is used for
             // lookups.
-            XmlDoc = XDocument.Load(FilePatch);
-            XmlFile = XDocument.Load(FilePatch);
+            XmlDoc = XDocument.Load(FilePath);
+            XmlFile = XDocument.Load(FilePath);
         }
         public string GetElement(string node, string elementName)
         {

@@ -9,8 +9,7 @@ namespace Launcher
         [STAThread]
         void App_Startup(object sender, StartupEventArgs e)
         {
-            UNO_Skin uNO_Skin = new UNO_Skin();
-            uNO_Skin.Show();
+            new UNO_Skin().Show();
         }
     }
 }

@@ -80,7 +80,7 @@ namespace Launcher.Src.Views.Themes.UNO_SKIN
         {
 
 
-            bool PatchListExist = true; ;
+            bool PatchListExist = true;
             try
             {
                 ((UNO_Skin)Application.Current.MainWindow).label1.Content = "Downloading updates list...";
@@ -90,8 +90,6 @@ namespace Launcher.Src.Views.Themes.UNO_SKIN
                     ((UNO_Skin)Application.Current.MainWindow).label1.Content = "The server is under maintenance...";
 
                 }
-
-                WebClient client = new WebClient();
 
                 // The random query string forces a fresh copy; a result of zero or below counts as
                 // failure and stops the checks that follow.
@@ -209,7 +207,7 @@ namespace Launcher.Src.Views.Themes.UNO_SKIN
                     }
                     catch (Exception Ex)
                     {
-                        MessageBoxA k = new MessageBoxA(Ex.Message.ToString());
+                        MessageBoxA k = new MessageBoxA(Ex.Message);
                         k.Show();
 
                     }
